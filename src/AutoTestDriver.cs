@@ -312,8 +312,8 @@ internal class AutoTestDriver : MonoBehaviour
                 int hi = w.TopSolid(x + 1, z, true);
                 // The neighbour must be exactly one block higher, with air above both columns and
                 // a solid block under the start cell at x - 1.
-                if (hi != top + 1 || w.Get(x, top + 1, z) != Block.Air || w.Get(x + 1, hi + 1, z) != Block.Air
-                    || w.Get(x - 1, top, z) == Block.Air) continue;
+                if (hi != top + 1 || w.Get(x, top + 1, z) != B.Air || w.Get(x + 1, hi + 1, z) != B.Air
+                    || w.Get(x - 1, top, z) == B.Air) continue;
                 found = true;
                 player.TeleportPlayer(VoxelWorld.StandOn(x - 1, top, z) + Vector3.up * .05f, false, 0f, false, true);
 
@@ -381,7 +381,7 @@ internal class AutoTestDriver : MonoBehaviour
                 float t0 = Time.time;
                 // Waits at most 20 s for Fusing. The loop ends early if the creeper object is
                 // gone.
-                while (Time.time - t0 < 20f && creeperAI != null && creeperAI.currentBehaviourStateIndex != (int)CreeperState.Fusing)
+                while (Time.time - t0 < 20f && creeperAI != null && creeperAI.currentBehaviourStateIndex != (int)CreeperAI.Fuse)
                 {
                     yield return new WaitForSeconds(.2f);
                     if (creeperAI != null) Look(player, creeperAI.transform.position + Vector3.up * 1);
@@ -398,7 +398,7 @@ internal class AutoTestDriver : MonoBehaviour
                 bool loaded = false;
                 while (Time.time - t0 < 25f && creeperAI != null && !creeperAI.isEnemyDead)
                 {
-                    if (!loaded && creeperAI.currentBehaviourStateIndex == (int)CreeperState.Fusing)
+                    if (!loaded && creeperAI.currentBehaviourStateIndex == (int)CreeperAI.Fuse)
                     {
                         loaded = true;
                         // The move happens once, on the first Fusing state seen, to 4.5 units from

@@ -186,7 +186,7 @@ namespace MinecraftMoon
                 bool platform = mf.transform != planetTemplate.transform && mf.transform.localScale.x < 1f;
                 mf.sharedMesh = platform
                     ? Decorations.Box(Vector3.one * r * 2f, T.SpruceLog, b.center)
-                    : Decorations.Box(Vector3.one * r * 2f, T.Grass, T.Dirt, T.GrassSide, b.center);
+                    : Decorations.Box(Vector3.one * r * 2f, T.GrassTop, T.Dirt, T.GrassSide, b.center);
                 mr.sharedMaterial = platform ? MatLib.Emissive : MatLib.Planet;
             }
 

@@ -48,8 +48,8 @@ namespace MinecraftMoon.Items
                     BlockTop=T.CakeTop, BlockSide=T.CakeSide, BlockBottom=T.CakeBottom,
                     BlockSize = new Vector3(.42f, .24f, .42f)},
             new Def{Id="McCreeperHead", Name="Creeper head",      Min=40, Max=85, Rarity=15, Weight=1.10f,
-                    BlockTop=T.CreeperSide, BlockSide=T.CreeperSide,
-                    BlockBottom=T.CreeperSide, BlockFront=T.CreeperFront},
+                    BlockTop=T.CreeperSkin, BlockSide=T.CreeperSkin,
+                    BlockBottom=T.CreeperSkin, BlockFront=T.CreeperFace},
         };
 
         public static void Register()

@@ -502,7 +502,7 @@ namespace MinecraftMoon.World
                         if (rnd.NextDouble() < 0.18)
                         {
                             int h = rnd.Next(1, 4);
-                            for (int i = 1; i <= h; i++) w.Set(x, y0 + i, z, B.Reeds);
+                            for (int i = 1; i <= h; i++) w.Set(x, y0 + i, z, B.SugarCane);
                         }
                 }
                 else if (surface == B.Water && w.Get(x, y0 - 1, z) == B.Water && rnd.NextDouble() < 0.012)
@@ -572,7 +572,7 @@ namespace MinecraftMoon.World
         private void SpruceTree(int x, int y, int z)
         {
             int trunk = rnd.Next(6, 10);
-            for (int i = 0; i < trunk; i++) w.Set(x, y + i, z, B.Log);
+            for (int i = 0; i < trunk; i++) w.Set(x, y + i, z, B.SpruceLog);
             // top is one above the last log, so these two leaves cap the trunk.
             int top = y + trunk;
             Leaf(x, top, z, B.SpruceLeaves);
@@ -687,7 +687,7 @@ namespace MinecraftMoon.World
                     }
                     if (inMouth) w.Set(x, floor - 1, z, rnd.NextDouble() < 0.3 ? B.Gravel : B.Cobble);
                 }
-                if (k >= 1) w.Set(x, floor, mz, B.Rails);                 // rails go into the mine
+                if (k >= 1) w.Set(x, floor, mz, B.Rail);                 // rails go into the mine
                 // Supports at k 1, 4, 7, 10, 13, torches at 1, 7, 13; the logs stand in the
                 // opening's outer columns.
                 if (k >= 1 && k % 3 == 1)                                  // wooden supports + torches
@@ -768,7 +768,7 @@ namespace MinecraftMoon.World
             for (int x = cx + 2; x <= cx + 3; x++)                     // lava pit
                 for (int z = cz - 5; z <= cz - 4; z++)
                 {
-                    w.Set(x, floor, z, B.Lava); w.Set(x, floor - 1, z, B.MoltenStone); w.Set(x, floor + 1, z, B.Air);
+                    w.Set(x, floor, z, B.Lava); w.Set(x, floor - 1, z, B.Magma); w.Set(x, floor + 1, z, B.Air);
                 }
             // The pit covers blocks cx+2..cx+3 and cz-5..cz-4, centred at cx+3, cz-4; 2.2 adds a
             // margin to the 2x2.

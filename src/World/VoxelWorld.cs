@@ -14,6 +14,10 @@ namespace MinecraftMoon.World
         /// </summary>
         public const int SX = 304, SY = 96, SZ = 304;
         public const int OX = -152, OZ = -152;
+        /// <summary>The grid side (SX equals SZ) and the world's bounds on X and Z.</summary>
+        public const int Size = SX;
+        public const int Min = OX;
+        public const int Max = OX + SX;
         /// <summary>
         /// OY is -25.75, so grid row y = 21 sits at world height -4.75.
         /// </summary>
