@@ -1,20 +1,13 @@
-using UnityEngine;
+using Example;
 
 // The stand-in engine is static, so tests run one at a time.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace MinecraftMoon.Tests
 {
-    /// <summary>Loads the plug-in once per test process, as the loader does.</summary>
+    /// <summary>Loads the plug-in once per test process, as the loader does (through the example's host).</summary>
     internal static class PluginHost
     {
-        static bool loaded;
-
-        internal static void Load()
-        {
-            if (loaded) return;
-            loaded = true;
-            new GameObject("BepInEx").AddComponent<Plugin>();
-        }
+        internal static void Load() => Host.LoadPlugin();
     }
 }

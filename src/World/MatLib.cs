@@ -14,8 +14,8 @@ namespace MinecraftMoon.World
 
         /// <summary>Plain blocks, torch sticks and block items.</summary>
         public static Material Opaque => opaque ?? (opaque = Lit("MC_Opaque", Textures.Atlas, false, false, false));
-        /// <summary>Leaves, glass, ice, the spawner and plants: clear pixels cut out, both sides drawn.</summary>
-        public static Material Cutout => cutout ?? (cutout = Lit("MC_Cutout", Textures.Atlas, false, true, true));
+        /// <summary>Leaves, glass, ice, the spawner and plants: clear pixels cut out.</summary>
+        public static Material Cutout => cutout ?? (cutout = Lit("MC_Cutout", Textures.Atlas, false, true, false));
         /// <summary>Water: blended by the tile's alpha, seen from below too.</summary>
         public static Material Water => water ?? (water = Lit("MC_Water", Textures.Atlas, true, false, true));
         /// <summary>Glowing blocks and the planet's platform, glowing by Visuel.EmissiveIntensity.</summary>

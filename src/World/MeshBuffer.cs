@@ -15,9 +15,6 @@ namespace MinecraftMoon.World
         readonly List<Vector2> uvs = new List<Vector2>();
         readonly List<int> tris = new List<int>();
 
-        /// <summary>Vertices gathered so far, four per quad.</summary>
-        public int Count => verts.Count;
-
         /// <summary>
         /// Corners run bottom-left, top-left, top-right, bottom-right as seen from the side the
         /// normal points to (the order Decorations.Box uses), and get the rect's corners in that

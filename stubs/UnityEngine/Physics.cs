@@ -93,7 +93,7 @@ namespace UnityEngine
         /// </summary>
         internal static void DispatchTriggers()
         {
-            var live = Object.AllLive.ToList();
+            var live = Object.AllLive;
             var controllers = live.OfType<CharacterController>().Where(c => c.enabled && c.gameObject.activeInHierarchy).ToList();
             foreach (var box in live.OfType<BoxCollider>().Where(b => b.enabled && b.isTrigger && b.gameObject.activeInHierarchy).ToList())
                 foreach (var cc in controllers)
