@@ -25,7 +25,7 @@ Console.WriteLine("> moons\n" + terminal.terminalNodes.allKeywords.First(k => k.
 
 Console.WriteLine("== 4. Confirm: credits " + terminal.groupCredits);
 terminal.LoadNewNode(Host.Option(ask, "confirm"));
-Console.WriteLine($"Routed to {sor.currentLevel.PlanetName} (level {sor.currentLevelID}), credits left {terminal.groupCredits}");
+Console.WriteLine($"After the confirm: level {sor.currentLevel.PlanetName} (level {sor.currentLevelID}), credits left {terminal.groupCredits}");
 
 Console.WriteLine("== 5. Landing");
 var scene = Host.Land(sor);
