@@ -184,19 +184,7 @@ namespace MinecraftMoon.World
             "................");
 
         /// <summary>The pixels of one atlas tile (block items' icons).</summary>
-        public static Color32[] FromTile(T t)
-        {
-            Color32[] all = Textures.Atlas.GetPixels32();
-            // Tile rows count from the top of the atlas, texture rows from the bottom (see
-            // Textures.TileTexture): x0, y0 is the tile's bottom-left pixel.
-            int x0 = ((int)t % Textures.Tiles) * Textures.Tile;
-            int y0 = Textures.Size - ((int)t / Textures.Tiles + 1) * Textures.Tile;
-            Color32[] px = new Color32[N * N];
-            for (int y = 0; y < N; y++)
-                for (int x = 0; x < N; x++)
-                    px[y * N + x] = all[(y0 + y) * Textures.Size + x0 + x];
-            return px;
-        }
+        public static Color32[] FromTile(T t) => Textures.TileTexture(t, 1).GetPixels32();
 
         /// <summary>The inventory icon: a sprite over the whole picture, pivot in the centre.</summary>
         public static Sprite Icon(Color32[] pixels, string id)
