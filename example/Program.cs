@@ -36,6 +36,11 @@ if (root != null)
     Console.WriteLine($"chunks {root.transform.Cast<Transform>().Count(t => t.name.StartsWith("Chunk"))}, "
         + $"meshes {root.GetComponentsInChildren<MeshFilter>().Length}, blocks' colliders {root.GetComponentsInChildren<BoxCollider>().Count(b => !b.isTrigger)}, "
         + $"lights {root.GetComponentsInChildren<Light>().Length}, torches {root.GetComponentsInChildren<Transform>().Count(t => t.name == "Torch")}");
+    Console.WriteLine("on the world's root: " + string.Join(", ", root.GetComponents<MonoBehaviour>().Select(c => c.GetType().Name))
+        + $"; lava triggers {root.transform.Cast<Transform>().Count(t => t.name == "Lava")}, water zones {Object.FindObjectsOfType<QuicksandTrigger>().Count(q => q.isWater)}"
+        + $", portal hum playing {root.transform.Find("PortalHum").GetComponent<AudioSource>().isPlaying}");
+    Console.WriteLine($"template terrain shown {GameObject.Find("Terrain") != null}, outside navmesh rebuilt "
+        + $"{Object.FindObjectOfType<Unity.AI.Navigation.NavMeshSurface>().navMeshData != null}, AI node 0 at {GameObject.Find("OutsideAINode0").transform.position}");
     foreach (var e in Object.FindObjectsOfType<EntranceTeleport>().Where(e => e.isEntranceToBuilding))
         Console.WriteLine($"entrance {e.entranceId} at {e.transform.position}, point {e.entrancePoint.position}");
 }

@@ -27,22 +27,18 @@ namespace BepInEx
     {
         public string GUID { get; }
         public string Name { get; }
-        public string Version { get; }
 
         public BepInPlugin(string GUID, string Name, string Version)
         {
             this.GUID = GUID;
             this.Name = Name;
-            this.Version = Version;
         }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class BepInDependency : Attribute
     {
-        public string DependencyGUID { get; }
-
-        public BepInDependency(string DependencyGUID) { this.DependencyGUID = DependencyGUID; }
+        public BepInDependency(string DependencyGUID) { }
     }
 
     public static class Paths
@@ -92,9 +88,8 @@ namespace BepInEx.Configuration
     public class ConfigEntry<T>
     {
         public T Value { get; set; }
-        public T DefaultValue { get; }
 
-        internal ConfigEntry(T defaultValue) { Value = DefaultValue = defaultValue; }
+        internal ConfigEntry(T defaultValue) { Value = defaultValue; }
     }
 }
 
@@ -113,8 +108,6 @@ namespace BepInEx.Logging
         public void LogInfo(object data) => Write("Info", data);
         public void LogWarning(object data) => Write("Warning", data);
         public void LogError(object data) => Write("Error", data);
-        public void LogDebug(object data) => Write("Debug", data);
-        public void LogMessage(object data) => Write("Message", data);
 
         void Write(string level, object data)
         {

@@ -69,7 +69,6 @@ public class EnemyAI : NetworkBehaviour
     public GameObject[] allAINodes = new GameObject[0];
     public Vector3 destination;
     public bool moveTowardsDestination;
-    public bool inSpecialAnimation;
     public AISearchRoutine currentSearch;
     float intervalTimer;
 

@@ -50,8 +50,6 @@ public class GrabbableObject : NetworkBehaviour
     public bool grabbableToEnemies;
     public bool isInFactory;
     public bool isInShipRoom;
-    public bool isHeld;
-    public bool isPocketed;
     public GameNetcodeStuff.PlayerControllerB playerHeldBy;
     public MeshRenderer mainObjectRenderer;
     public float fallTime;
@@ -66,7 +64,6 @@ public class GrabbableObject : NetworkBehaviour
         scrapValue = setValueTo;
         var node = GetComponentInChildren<ScanNodeProperties>();
         if (node == null) return;
-        node.scrapValue = setValueTo;
         node.subText = $"Value: ${setValueTo}";
     }
 
@@ -76,7 +73,6 @@ public class GrabbableObject : NetworkBehaviour
 
     public virtual void PocketItem()
     {
-        isPocketed = true;
     }
 }
 
@@ -125,7 +121,6 @@ public class ScanNodeProperties : MonoBehaviour
     public int maxRange;
     public bool requiresLineOfSight;
     public int creatureScanID;
-    public int scrapValue;
 }
 
 /// <summary>The walkie-talkie; relaying a sound to other walkies does nothing on one machine.</summary>

@@ -57,10 +57,6 @@ public class SpawnableItemWithRarity
     public Item spawnableItem;
     public int rarity;
 
-    public SpawnableItemWithRarity()
-    {
-    }
-
     public SpawnableItemWithRarity(Item spawnableItem, int rarity)
     {
         this.spawnableItem = spawnableItem;
@@ -73,10 +69,6 @@ public class SpawnableEnemyWithRarity
 {
     public EnemyType enemyType;
     public int rarity;
-
-    public SpawnableEnemyWithRarity()
-    {
-    }
 
     public SpawnableEnemyWithRarity(EnemyType enemyType, int rarity)
     {
@@ -108,13 +100,11 @@ public class IntWithRarity
 {
     public int id;
     public int rarity;
-    public AnimationCurve curve;
 
     public IntWithRarity(int id, int rarity, AnimationCurve curve = null)
     {
         this.id = id;
         this.rarity = rarity;
-        this.curve = curve;
     }
 }
 
@@ -129,10 +119,8 @@ public class RandomWeatherWithVariables
 public enum LevelWeatherType
 {
     None = -1,
-    DustClouds,
     Rainy,
     Stormy,
     Foggy,
-    Flooded,
     Eclipsed,
 }

@@ -8,23 +8,9 @@ using UnityEngine;
 public enum CauseOfDeath
 {
     Unknown,
-    Bludgeoning,
-    Gravity,
     Blast,
-    Strangulation,
-    Suffocation,
-    Mauling,
-    Gunshots,
-    Crushing,
-    Drowning,
     Abandoned,
-    Electrocution,
-    Kicking,
     Burning,
-    Stabbing,
-    Fan,
-    Inertia,
-    Snipped,
 }
 
 namespace GameNetcodeStuff
@@ -56,8 +42,6 @@ namespace GameNetcodeStuff
         public Transform thisPlayerBody;
         public Camera gameplayCamera;
         public GrabbableObject[] ItemSlots = new GrabbableObject[4];
-        public CauseOfDeath causeOfDeath;
-        public float fearLevel;
         public float cameraUp;
 
         public bool AllowPlayerDeath() => true;
@@ -83,7 +67,6 @@ namespace GameNetcodeStuff
             isPlayerDead = true;
             isPlayerControlled = false;
             health = 0;
-            this.causeOfDeath = causeOfDeath;
             var round = StartOfRound.Instance;
             if (round != null && round.allPlayerScripts.All(p => p.isPlayerDead)) round.allPlayersDead = true;
         }
@@ -103,7 +86,6 @@ namespace GameNetcodeStuff
 
         public void JumpToFearLevel(float targetFearLevel, bool onlyGoUp = true)
         {
-            if (!onlyGoUp || targetFearLevel > fearLevel) fearLevel = targetFearLevel;
         }
     }
 }

@@ -39,7 +39,6 @@ public class StartOfRound : NetworkBehaviour
     {
         currentLevelID = levelID;
         currentLevel = levels[levelID];
-        if (TimeOfDay.Instance != null) TimeOfDay.Instance.currentLevel = currentLevel;
     }
 
     public void ArriveAtLevel()
@@ -104,8 +103,6 @@ public class TimeOfDay : MonoBehaviour
 
     public float globalTime;
     public float totalTime = 1000f;
-    public float normalizedTimeOfDay => globalTime / totalTime;
-    public SelectableLevel currentLevel;
     public Component sunAnimator;
     public Light sunIndirect;
     public Light sunDirect;

@@ -10,7 +10,6 @@ public class Terminal : MonoBehaviour
     public TerminalNodesList terminalNodes;
     public SelectableLevel[] moonsCatalogueList = new SelectableLevel[0];
     public int groupCredits;
-    public TerminalNode currentNode;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Start()
@@ -19,7 +18,6 @@ public class Terminal : MonoBehaviour
 
     public void LoadNewNode(TerminalNode node)
     {
-        currentNode = node;
         if (node.buyRerouteToMoon >= 0 && groupCredits >= node.itemCost)
         {
             groupCredits -= node.itemCost;
@@ -49,10 +47,6 @@ public class CompatibleNoun
     public TerminalKeyword noun;
     public TerminalNode result;
 
-    public CompatibleNoun()
-    {
-    }
-
     public CompatibleNoun(TerminalKeyword noun, TerminalNode result)
     {
         this.noun = noun;
@@ -71,6 +65,4 @@ public class TerminalNode : ScriptableObject
     public string creatureName;
     public bool clearPreviousText;
     public int maxCharactersToType;
-    public bool isConfirmationNode;
-    public bool overrideOptions;
 }

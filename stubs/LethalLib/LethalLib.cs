@@ -26,7 +26,7 @@ namespace LethalLib.Modules
 
     public static class Enemies
     {
-        public enum SpawnType { Default, Daytime, Outside }
+        public enum SpawnType { Outside }
 
         public class SpawnableEnemy
         {
@@ -55,12 +55,6 @@ namespace LethalLib.Modules
         public enum LevelTypes
         {
             None = 1,
-            ExperimentationLevel = 2,
-            AssuranceLevel = 4,
-            VowLevel = 8,
-            OffenseLevel = 16,
-            MarchLevel = 32,
-            All = ~0,
         }
     }
 

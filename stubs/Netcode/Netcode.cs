@@ -9,8 +9,6 @@ namespace Unity.Netcode
     {
         public bool IsOwner => true;
         public bool IsServer => true;
-        public bool IsHost => true;
-        public NetworkObject NetworkObject => GetComponentInParent<NetworkObject>();
     }
 
     /// <summary>Marks a GameObject as networked. Spawn gives it an id.</summary>
@@ -25,12 +23,6 @@ namespace Unity.Netcode
         {
             NetworkObjectId = ++lastId;
             IsSpawned = true;
-        }
-
-        public void Despawn(bool destroy = true)
-        {
-            IsSpawned = false;
-            if (destroy) Destroy(gameObject);
         }
     }
 
@@ -48,6 +40,5 @@ namespace Unity.Netcode
         }
 
         public static implicit operator NetworkObjectReference(NetworkObject networkObject) => new(networkObject);
-        public static implicit operator NetworkObjectReference(GameObject gameObject) => new(gameObject.GetComponent<NetworkObject>());
     }
 }

@@ -50,7 +50,7 @@ namespace UnityEngine.AI
         /// <summary>Every point is on the mesh: the hit is the source itself.</summary>
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, hit = true, distance = 0f };
+            hit = new NavMeshHit { position = sourcePosition };
             return true;
         }
 
@@ -72,21 +72,17 @@ namespace UnityEngine.AI
     public struct NavMeshHit
     {
         public Vector3 position;
-        public bool hit;
-        public float distance;
     }
 
     public enum NavMeshPathStatus
     {
         PathComplete = 0,
-        PathPartial = 1,
         PathInvalid = 2,
     }
 
     public enum NavMeshCollectGeometry
     {
         RenderMeshes = 0,
-        PhysicsColliders = 1,
     }
 
     /// <summary>What BuildNavMesh leaves on a surface; it holds nothing here.</summary>
@@ -103,8 +99,6 @@ namespace Unity.AI.Navigation
     public enum CollectObjects
     {
         All = 0,
-        Volume = 1,
-        Children = 2,
     }
 
     /// <summary>Keeps its bake settings; BuildNavMesh only leaves a NavMeshData, since every point is walkable.</summary>

@@ -28,12 +28,6 @@ namespace UnityEngine
             System.Array.Copy(values, 0, data, offsetSamples * channels, System.Math.Min(values.Length, data.Length - offsetSamples * channels));
             return true;
         }
-
-        public bool GetData(float[] values, int offsetSamples)
-        {
-            System.Array.Copy(data, offsetSamples * channels, values, 0, System.Math.Min(values.Length, data.Length - offsetSamples * channels));
-            return true;
-        }
     }
 
     /// <summary>
@@ -104,6 +98,5 @@ namespace UnityEngine
     {
         Logarithmic = 0,
         Linear = 1,
-        Custom = 2,
     }
 }

@@ -14,26 +14,16 @@ namespace UnityEngine
     [Flags]
     public enum HideFlags
     {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
         DontUnloadUnusedAsset = 32,
-        DontSave = 52,
         HideAndDontSave = 61,
     }
-
-    public enum Space { World, Self }
 
     /// <summary>Adds the named components first when a component of this type is added.</summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponentAttribute : Attribute
     {
-        internal readonly Type m_Type0, m_Type1;
+        internal readonly Type m_Type0;
         public RequireComponentAttribute(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponentAttribute(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
     }
 
     /// <summary>Base of every engine object: identity, name, and null when destroyed.</summary>
@@ -59,7 +49,6 @@ namespace UnityEngine
 
         public virtual string name { get => objectName; set => objectName = value; }
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => id;
 
         public override string ToString() => destroyed ? "null" : $"{name} ({GetType().FullName})";
         public override int GetHashCode() => id;
@@ -155,9 +144,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
             => Clone.Hierarchy(original, null, position, rotation, true);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-            => Clone.Hierarchy(original, parent, position, rotation, true);
     }
 
     /// <summary>An asset object that holds data; Awake and OnEnable run on creation.</summary>
@@ -185,8 +171,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -195,16 +179,9 @@ namespace UnityEngine
             SceneManager.MoveRoot(this, SceneManager.GetActiveScene());
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
-
-        public GameObject gameObject => this;
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public Scene scene => transform.root.gameObject.rootScene;
-        public bool CompareTag(string tag) => this.tag == tag;
 
         /// <summary>Activates or deactivates; OnEnable / OnDisable (and a first Awake) follow.</summary>
         public void SetActive(bool value)
@@ -248,8 +225,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponentAttribute r in type.GetCustomAttributes(typeof(RequireComponentAttribute), true))
-                foreach (var need in new[] { r.m_Type0, r.m_Type1 })
-                    if (need != null && GetComponent(need) == null) AddComponent(need);
+                if (r.m_Type0 != null && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             var c = AddRaw(type);
             if (c is MonoBehaviour mb && activeInHierarchy) mb.Activate();
             return c;
@@ -306,7 +282,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
         public static GameObject FindGameObjectWithTag(string tag) => Engine.ActiveGameObjects().FirstOrDefault(g => g.tag == tag);
         public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.ActiveGameObjects().Where(g => g.tag == tag).ToArray();
     }
@@ -321,7 +296,6 @@ namespace UnityEngine
         public bool CompareTag(string tag) => gameObject.tag == tag;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
@@ -347,8 +321,6 @@ namespace UnityEngine
                     Messages.Send(mb, value ? "OnEnable" : "OnDisable");
             }
         }
-
-        public bool isActiveAndEnabled => isEnabled && gameObject.activeInHierarchy;
     }
 
     /// <summary>A script: messages found by name (Awake, OnEnable, Start, Update...), coroutines and Invoke.</summary>
@@ -391,17 +363,6 @@ namespace UnityEngine
             return co;
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null) routine.done = true;
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var co in Engine.coroutines)
-                if (co.owner == this && co.routine == routine) co.done = true;
-        }
-
         public void StopAllCoroutines()
         {
             foreach (var co in Engine.coroutines)
@@ -410,9 +371,6 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Invocation(this, methodName, Time.time + time, Time.frameCount));
         public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.target == this);
-        public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.target == this && i.method == methodName);
-        public bool IsInvoking() => Engine.invokes.Any(i => i.target == this);
-        public bool IsInvoking(string methodName) => Engine.invokes.Any(i => i.target == this && i.method == methodName);
     }
 
     /// <summary>Position, rotation and scale in a parent/child hierarchy.</summary>
@@ -427,15 +385,10 @@ namespace UnityEngine
         public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
 
-        public Transform parent
-        {
-            get => parentTransform;
-            set => SetParent(value);
-        }
+        public Transform parent => parentTransform;
 
         public Transform root => parentTransform == null ? this : parentTransform.root;
         public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
         public Vector3 position
@@ -452,12 +405,9 @@ namespace UnityEngine
 
         public Vector3 lossyScale => parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
 
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
-        public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
-        public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -473,28 +423,12 @@ namespace UnityEngine
         }
 
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
         {
             this.position = position;
             this.rotation = rotation;
         }
-
-        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp) => rotation = Quaternion.LookRotation(worldPosition - position, worldUp);
-
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            if (relativeTo == Space.Self) localRotation = localRotation * Quaternion.Euler(eulers);
-            else rotation = Quaternion.Euler(eulers) * rotation;
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle));
-
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-            => position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
 
         /// <summary>A direct child by name, or a path "a/b" below this one.</summary>
         public Transform Find(string n)
@@ -504,8 +438,6 @@ namespace UnityEngine
                 if ((t = t.children.FirstOrDefault(c => c.name == part)) == null) return null;
             return t;
         }
-
-        public void SetParent(Transform parent) => SetParent(parent, true);
 
         /// <summary>Re-parents; the world pose stays unless worldPositionStays is false. Activation follows.</summary>
         public void SetParent(Transform parent, bool worldPositionStays)

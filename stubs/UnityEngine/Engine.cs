@@ -146,34 +146,29 @@ namespace UnityEngine
     /// <summary>A scene operation; the stand-in finishes it at once.</summary>
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone => true;
     }
 
     /// <summary>A running coroutine: a stack of enumerators and what the top one waits for.</summary>
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator routine;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done, endOfFrame;
         int resumeFrame;
         float resumeTime;
-        Coroutine waitFor;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            this.routine = routine;
             stack.Push(routine);
         }
 
-        internal bool Due() => Time.frameCount >= resumeFrame && Time.time >= resumeTime && (waitFor == null || waitFor.done);
+        internal bool Due() => Time.frameCount >= resumeFrame && Time.time >= resumeTime;
 
         /// <summary>Runs until the next yield; a yielded IEnumerator runs nested to its end first.</summary>
         internal void Advance()
         {
             endOfFrame = false;
-            waitFor = null;
             while (stack.Count > 0 && !done)
             {
                 var top = stack.Peek();
@@ -205,9 +200,6 @@ namespace UnityEngine
                     case WaitForEndOfFrame _:
                         endOfFrame = true;
                         break;
-                    case Coroutine c:
-                        waitFor = c;
-                        break;
                 }
                 return;
             }
@@ -229,7 +221,7 @@ namespace UnityEngine
         }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Exception }
 
     public static class Application
     {
@@ -251,8 +243,6 @@ namespace UnityEngine
     /// <summary>The log: the console, and Application.logMessageReceived.</summary>
     public static class Debug
     {
-        public static void Log(object message) => Application.Log(message?.ToString(), "", LogType.Log);
-        public static void LogWarning(object message) => Application.Log(message?.ToString(), "", LogType.Warning);
         public static void LogError(object message) => Application.Log(message?.ToString(), "", LogType.Error);
         public static void LogException(Exception exception) => Application.Log(exception.GetType().FullName + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
     }
@@ -269,13 +259,9 @@ namespace UnityEngine
 
         public int value { get; set; }
 
-        public static implicit operator int(LayerMask mask) => mask.value;
         public static implicit operator LayerMask(int value) => new LayerMask { value = value };
 
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
         public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] : "";
-
-        public static int GetMask(params string[] layerNames)
-            => layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
     }
 }

@@ -30,7 +30,7 @@ namespace UnityEngine
         public static T[] FindObjectsOfTypeAll<T>() where T : Object => Object.AllLive.OfType<T>().ToArray();
     }
 
-    /// <summary>Keys of time and value, read by linear interpolation and held flat at both ends.</summary>
+    /// <summary>Keys of time and value.</summary>
     public class AnimationCurve
     {
         private readonly (float time, float value)[] keys;
@@ -41,15 +41,6 @@ namespace UnityEngine
         }
 
         public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => new AnimationCurve(new[] { (timeStart, value), (timeEnd, value) });
-
-        public float Evaluate(float time)
-        {
-            if (time <= keys[0].time) return keys[0].value;
-            for (int i = 1; i < keys.Length; i++)
-                if (time <= keys[i].time)
-                    return Mathf.Lerp(keys[i - 1].value, keys[i].value, (time - keys[i - 1].time) / (keys[i].time - keys[i - 1].time));
-            return keys[keys.Length - 1].value;
-        }
     }
 
     public class Terrain : Behaviour

@@ -2,7 +2,6 @@
 // engine: nothing is simulated or drawn; the modules keep their settings, and the system counts the particles
 // of its bursts while they live.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -15,13 +14,10 @@ namespace UnityEngine
         private MinMaxCurve startLifetime = 5f, startSpeed = 5f, startSize = 1f, gravityModifier = 0f;
         private MinMaxGradient startColor = Color.white;
         private ParticleSystemSimulationSpace simulationSpace = ParticleSystemSimulationSpace.Local;
-        private int maxParticles = 1000;
-        private bool emissionEnabled = true;
         private MinMaxCurve rateOverTime = 10f;
         private Burst[] bursts = new Burst[0];
-        private bool shapeEnabled = true;
         private ParticleSystemShapeType shapeType = ParticleSystemShapeType.Cone;
-        private float radius = 1f, angle = 25f;
+        private float radius = 1f;
 
         // playOnAwake: a new system plays.
         private bool playing = true;
@@ -32,10 +28,6 @@ namespace UnityEngine
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);
         public ShapeModule shape => new ShapeModule(this);
-
-        public bool isPlaying => playing;
-        /// <summary>The burst particles still within their lifetime (the rate is not simulated).</summary>
-        public int particleCount => alive.Where(p => p.death > clock).Sum(p => p.count);
 
         public void Play(bool withChildren = true)
         {
@@ -49,12 +41,6 @@ namespace UnityEngine
             if (withChildren) foreach (var c in GetComponentsInChildren<ParticleSystem>()) if (c != this) c.Stop(false, stopBehavior);
             playing = false;
             if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) alive.Clear();
-        }
-
-        public void Clear(bool withChildren = true)
-        {
-            if (withChildren) foreach (var c in GetComponentsInChildren<ParticleSystem>()) if (c != this) c.Clear(false);
-            alive.Clear();
         }
 
         /// <summary>Fires the bursts whose time falls in this frame; a loop starts again after the duration.</summary>
@@ -73,7 +59,6 @@ namespace UnityEngine
 
         private void Emit(float from, float to)
         {
-            if (!emissionEnabled) return;
             foreach (var b in bursts)
                 if (b.time >= from && b.time < to)
                     alive.Add((clock + startLifetime.constantMax, b.count));
@@ -92,7 +77,6 @@ namespace UnityEngine
             public MinMaxGradient startColor { get => ps.startColor; set => ps.startColor = value; }
             public MinMaxCurve gravityModifier { get => ps.gravityModifier; set => ps.gravityModifier = value; }
             public ParticleSystemSimulationSpace simulationSpace { get => ps.simulationSpace; set => ps.simulationSpace = value; }
-            public int maxParticles { get => ps.maxParticles; set => ps.maxParticles = value; }
         }
 
         public struct EmissionModule
@@ -100,7 +84,6 @@ namespace UnityEngine
             private readonly ParticleSystem ps;
             internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
 
-            public bool enabled { get => ps.emissionEnabled; set => ps.emissionEnabled = value; }
             public MinMaxCurve rateOverTime { get => ps.rateOverTime; set => ps.rateOverTime = value; }
             public void SetBursts(Burst[] bursts) => ps.bursts = (Burst[])bursts.Clone();
         }
@@ -110,10 +93,8 @@ namespace UnityEngine
             private readonly ParticleSystem ps;
             internal ShapeModule(ParticleSystem ps) { this.ps = ps; }
 
-            public bool enabled { get => ps.shapeEnabled; set => ps.shapeEnabled = value; }
             public ParticleSystemShapeType shapeType { get => ps.shapeType; set => ps.shapeType = value; }
             public float radius { get => ps.radius; set => ps.radius = value; }
-            public float angle { get => ps.angle; set => ps.angle = value; }
         }
 
         /// <summary>A constant or a random value between two constants.</summary>
@@ -123,8 +104,6 @@ namespace UnityEngine
 
             public MinMaxCurve(float constant) { constantMin = constantMax = constant; }
             public MinMaxCurve(float min, float max) { constantMin = min; constantMax = max; }
-
-            public float constant { get => constantMax; set => constantMin = constantMax = value; }
 
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
@@ -136,8 +115,6 @@ namespace UnityEngine
 
             public MinMaxGradient(Color color) { colorMin = colorMax = color; }
             public MinMaxGradient(Color min, Color max) { colorMin = min; colorMax = max; }
-
-            public Color color { get => colorMax; set => colorMin = colorMax = value; }
 
             public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
         }

@@ -51,9 +51,6 @@ namespace UnityEngine
     public enum CollisionFlags
     {
         None = 0,
-        Sides = 1,
-        Above = 2,
-        Below = 4,
     }
 
     public class Rigidbody : Component
@@ -66,7 +63,6 @@ namespace UnityEngine
     {
         UseGlobal = 0,
         Ignore = 1,
-        Collide = 2,
     }
 
     public static class Physics

@@ -73,25 +73,17 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh sharedMesh;
-        public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
     }
 
     public class Renderer : Component
     {
         private MaterialPropertyBlock block;
 
-        public bool enabled = true;
         public Material sharedMaterial;
         public Rendering.ShadowCastingMode shadowCastingMode = Rendering.ShadowCastingMode.On;
 
         /// <summary>The values are copied, as the engine does.</summary>
         public void SetPropertyBlock(MaterialPropertyBlock b) => block = b == null ? null : new MaterialPropertyBlock(b);
-
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-            dest.values.Clear();
-            if (block != null) foreach (var kv in block.values) dest.values[kv.Key] = kv.Value;
-        }
     }
 
     public class MeshRenderer : Renderer
@@ -131,14 +123,10 @@ namespace UnityEngine
 
         public string[] shaderKeywords => keywords.ToArray();
         public void EnableKeyword(string k) { if (!keywords.Contains(k)) keywords.Add(k); }
-        public bool IsKeywordEnabled(string k) => keywords.Contains(k);
 
         public void SetTexture(string n, Texture t) => props[n] = t;
-        public Texture GetTexture(string n) => props.TryGetValue(n, out var v) ? v as Texture : null;
         public void SetFloat(string n, float f) => props[n] = f;
-        public float GetFloat(string n) => props.TryGetValue(n, out var v) && v is float f ? f : 0f;
         public void SetColor(string n, Color c) => props[n] = c;
-        public Color GetColor(string n) => props.TryGetValue(n, out var v) && v is Color c ? c : default;
     }
 
     /// <summary>Per-renderer values over the material, kept by name.</summary>
@@ -157,7 +145,6 @@ namespace UnityEngine
         }
 
         public void SetColor(string n, Color c) => values[n] = c;
-        public Color GetColor(string n) => values.TryGetValue(n, out var v) && v is Color c ? c : default;
     }
 
     public class Texture : Object
@@ -174,10 +161,6 @@ namespace UnityEngine
     {
         private Color32[] pixels;
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
-        {
-        }
-
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             this.width = width;
@@ -186,7 +169,6 @@ namespace UnityEngine
         }
 
         public void SetPixel(int x, int y, Color c) => pixels[y * width + x] = c;
-        public Color GetPixel(int x, int y) => pixels[y * width + x];
         public void SetPixels32(Color32[] colors) => pixels = (Color32[])colors.Clone();
         public Color32[] GetPixels32() => (Color32[])pixels.Clone();
 
@@ -205,7 +187,6 @@ namespace UnityEngine
     {
         Point = 0,
         Bilinear = 1,
-        Trilinear = 2,
     }
 
     public enum TextureWrapMode
@@ -248,16 +229,12 @@ namespace UnityEngine
 
     public enum LightType
     {
-        Spot = 0,
-        Directional = 1,
         Point = 2,
     }
 
     public enum LightShadows
     {
         None = 0,
-        Hard = 1,
-        Soft = 2,
     }
 }
 
@@ -267,8 +244,6 @@ namespace UnityEngine.Rendering
     {
         Off = 0,
         On = 1,
-        TwoSided = 2,
-        ShadowsOnly = 3,
     }
 
     public enum IndexFormat
@@ -289,12 +264,6 @@ namespace UnityEngine.Rendering
     public class VolumeProfile : ScriptableObject
     {
         public List<VolumeComponent> components = new List<VolumeComponent>();
-
-        public bool TryGet<T>(out T component) where T : VolumeComponent
-        {
-            component = components.OfType<T>().FirstOrDefault();
-            return component != null;
-        }
 
         /// <summary>With overrides, every parameter of the new component is marked overridden.</summary>
         public T Add<T>(bool overrides = false) where T : VolumeComponent
@@ -394,9 +363,5 @@ namespace UnityEngine.Rendering.HighDefinition
     public enum LightUnit
     {
         Lumen = 0,
-        Candela = 1,
-        Lux = 2,
-        Nits = 3,
-        Ev100 = 4,
     }
 }

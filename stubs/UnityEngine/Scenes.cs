@@ -13,7 +13,7 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Additive }
 
     /// <summary>A handle on a scene; equal when the handles are.</summary>
     public struct Scene
@@ -23,8 +23,6 @@ namespace UnityEngine.SceneManagement
         public int handle { get; }
         public string name => SceneManager.Data(this)?.name;
         public bool isLoaded => SceneManager.Data(this)?.isLoaded ?? false;
-        public int rootCount => SceneManager.Data(this)?.roots.Count ?? 0;
-        public bool IsValid() => SceneManager.Data(this) != null;
         public GameObject[] GetRootGameObjects() => SceneManager.Data(this)?.roots.ToArray() ?? new GameObject[0];
 
         public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
@@ -58,8 +56,6 @@ namespace UnityEngine.SceneManagement
             active = first = CreateScene("SampleScene");
         }
 
-        public static int sceneCount => loaded.Count;
-        public static Scene GetSceneAt(int index) => loaded[index];
         public static Scene GetActiveScene() => active;
         public static Scene GetSceneByName(string name) => loaded.FirstOrDefault(s => s.name == name);
 
@@ -97,8 +93,6 @@ namespace UnityEngine.SceneManagement
             scenes.Remove(scene.handle);
             return new AsyncOperation();
         }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
 
         static Scene New(string name)
         {
