@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Example;
 using MinecraftMoon.World;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -17,12 +16,7 @@ namespace MinecraftMoon.Tests
         public void Dispose() => UnityEngine.Engine.Reset();
 
         /// <summary>The ship, routed to the moon, landing on it.</summary>
-        static Scene Land()
-        {
-            var sor = Host.BootShip();
-            sor.ChangeLevel(MoonRegistry.LevelIndex);
-            return Host.Land(sor);
-        }
+        static Scene Land() => SceneManager.GetSceneByName(JobTests.LandOnMoon().currentLevel.sceneName);
 
         static bool Near(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-4f;
 
