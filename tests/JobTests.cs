@@ -196,6 +196,21 @@ namespace MinecraftMoon.Tests
         }
 
         [Fact]
+        public void PickaxeSwingsWithTheShovelsSoundAndHitsTheCreeperInFront()
+        {
+            var sor = Host.BootShip();
+            var shovel = sor.allItemsList.itemsList.First(i => i.itemName == "Shovel").spawnPrefab.GetComponent<Shovel>();
+            var pickaxe = Object.Instantiate(McItems.Find("McPickaxe").Item.spawnPrefab).GetComponent<Shovel>();
+            pickaxe.playerHeldBy = sor.localPlayerController;
+            sor.localPlayerController.transform.rotation = Quaternion.LookRotation(Vector3.right);
+            var creeper = Creeper(1f);
+            pickaxe.ItemActivate(true, true);
+            pickaxe.ItemActivate(true, false);
+            Assert.Same(shovel.swing, pickaxe.shovelAudio.LastOneShot);
+            Assert.Equal(3 - shovel.shovelHitForce, creeper.enemyHP);
+        }
+
+        [Fact]
         public void TotemInASlotSavesThePlayerOnceButNotFromAbandonment()
         {
             var sor = Host.BootShip();
