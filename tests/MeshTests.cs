@@ -55,6 +55,8 @@ namespace MinecraftMoon.Tests
             Assert.Equal(4 * centres.Count, n.Count(v => v == Vector3.back));
             Assert.Equal(4 * centres.Count, n.Count(v => v == Vector3.forward));
             Assert.All(centres, c => Assert.Contains(Enumerable.Range(0, n.Length), i => n[i] == Vector3.back && uv[i] == c));
+            // The placeholder fills the square: side faces only round its edge.
+            Assert.All(new[] { Vector3.right, Vector3.left, Vector3.up, Vector3.down }, d => Assert.Equal(4 * 16, n.Count(v => v == d)));
             Assert.Equal(.4f, mesh.bounds.size.x, 4);
 
             var big = new MeshBuffer();

@@ -1,187 +1,26 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace MinecraftMoon.World
 {
     /// <summary>
-    /// The items' 16x16 pictures, drawn in code with small palettes as Textures draws its tiles,
-    /// and what is made of them: inventory icons, point-filtered textures and extruded meshes.
+    /// The items' 16x16 pictures (a blank placeholder for the sprite items) and what is made of
+    /// them: inventory icons, point-filtered textures and extruded meshes.
     /// Pixels run bottom-left first, row by row, as Texture2D.SetPixels32 takes them.
     /// </summary>
     internal static class Sprites
     {
         const int N = 16;
 
-        /// <summary>A cut cyan gem, seen from the side.</summary>
-        public static Color32[] Diamond() => Draw("o:0E3B39 d:1AA8A0 c:4AEDD9 l:A1FBE8 w:FFFFFF",
-            "................",
-            "................",
-            "...oooooooooo...",
-            "..olwwlccccddo..",
-            ".olwlccccccccdo.",
-            "olccccccccccccdo",
-            ".occccccccccddo.",
-            "..occccccccddo..",
-            "...occccccddo...",
-            "....occccddo....",
-            ".....occddo.....",
-            "......oddo......",
-            ".......oo.......",
-            "................",
-            "................",
-            "................");
-
-        /// <summary>A tall green gem.</summary>
-        public static Color32[] Emerald() => Draw("o:0A3A16 d:138A36 g:17DD62 l:82F3A8 w:E6FFEE",
-            "................",
-            "......oooo......",
-            ".....owlggo.....",
-            "....olwggggo....",
-            "...olggggggdo...",
-            "...olggggggdo...",
-            "..olggggggggdo..",
-            "..olggggggggdo..",
-            "..olggggggggdo..",
-            "..olgggggggddo..",
-            "...olggggggdo...",
-            "...oggggggddo...",
-            "....oggggddo....",
-            ".....oddddo.....",
-            "......oooo......",
-            "................");
-
-        /// <summary>A gold bar, top face lit.</summary>
-        public static Color32[] GoldIngot() => Draw("o:5A3C06 d:C8901E y:F5CC27 l:FCEE4B w:FFFFB5",
-            "................",
-            "................",
-            "................",
-            "................",
-            "................",
-            "....oooooooo....",
-            "...owwllllllo...",
-            "..owllllllllyo..",
-            ".oyyyyyyyyyyyyo.",
-            ".oddddddddddddo.",
-            ".oddddddddddddo.",
-            ".oddddddddddddo.",
-            "..oooooooooooo..",
-            "................",
-            "................",
-            "................");
-
-        /// <summary>A golden apple with its stem and leaf.</summary>
-        public static Color32[] GoldenApple() => Draw("o:6B4A07 s:5C3A1A g:3C8A2C d:D9A21C y:F5D33A l:FFF48A w:FFFFFF",
-            "................",
-            "........s.......",
-            ".......s.gg.....",
-            "....ooosggo.....",
-            "...ollsyyyyo....",
-            "..olwlyyyyyyo...",
-            "..owlyyyyyyyo...",
-            ".olyyyyyyyyyyo..",
-            ".olyyyyyyyyydo..",
-            ".oyyyyyyyyyydo..",
-            ".oyyyyyyyyyddo..",
-            "..oyyyyyyyddo...",
-            "..oyyyyyydddo...",
-            "...oyyyddddo....",
-            "....oooooooo....",
-            "................");
-
-        /// <summary>A dark teal pearl.</summary>
-        public static Color32[] EnderPearl() => Draw("o:072420 d:0E4F45 m:1A7A66 c:35B898 w:BDF7E6",
-            "................",
-            "................",
-            ".....oooooo.....",
-            "....oddddddo....",
-            "...oddmmmmddo...",
-            "..odmmccmmmddo..",
-            "..odmcwwcmmmdo..",
-            "..odmcwccmmmdo..",
-            "..odmmccmmmmdo..",
-            "..odmmmmmmmmdo..",
-            "..oddmmmmmmddo..",
-            "...oddmmmmddo...",
-            "....oddddddo....",
-            ".....oooooo.....",
-            "................",
-            "................");
-
-        /// <summary>A purple book with a gold label and pink glints.</summary>
-        public static Color32[] EnchantedBook() => Draw("o:2A0F2E s:4E1A55 p:7B2C8A g:E6A8FF y:E8C547 w:EDE3C8",
-            "................",
-            "..oooooooooooo..",
-            "..ospppppppwwo..",
-            "..ospgppppppwo..",
-            "..osppppppgpwo..",
-            "..ospyyyyyppwo..",
-            "..ospyyyyyppwo..",
-            "..osppppppppwo..",
-            "..osppgpppppwo..",
-            "..osppppppgpwo..",
-            "..ospppppppppo..",
-            "..osgppppppgpo..",
-            "..osppppppppwo..",
-            "..oswwwwwwwwwo..",
-            "..oooooooooooo..",
-            "................");
-
-        /// <summary>The gold totem: a little figure with green eyes, arms spread.</summary>
-        public static Color32[] Totem() => Draw("o:5C3D05 d:C08A10 y:F2CF3A l:FFF08A e:2EC24A",
-            "................",
-            ".....oooooo.....",
-            "....olllyyyo....",
-            "....oleyyeyo....",
-            "....oyyyyyyo....",
-            "....oyyddyyo....",
-            ".....oyyyyo.....",
-            ".ooooolyyyooooo.",
-            ".olllllyyyyyyyo.",
-            ".oooooyyydooooo.",
-            ".....oyyydo.....",
-            ".....oyeedo.....",
-            ".....oyyydo.....",
-            "....oyyoodyo....",
-            "....oooo.ooo....",
-            "................");
-
-        /// <summary>A pickaxe: cyan head, brown handle.</summary>
-        public static Color32[] DiamondPickaxe() => Draw("o:0E3B39 c:4AEDD9 l:A1FBE8 d:1AA8A0 s:6B4A2A t:3E2A14",
-            "................",
-            "...ooooooo......",
-            "..ollllccco.....",
-            "...oooocccco....",
-            ".......tsccdo...",
-            "......tstocdo...",
-            ".....tst..oddo..",
-            "....tst....odo..",
-            "...tst.....odo..",
-            "..tst.......o...",
-            ".tst............",
-            "tst.............",
-            "tt..............",
-            "................",
-            "................",
-            "................");
-
-        /// <summary>A black record with a red label.</summary>
-        public static Color32[] MusicDisc() => Draw("o:101010 d:262626 m:3A3A3A l:5A5A5A r:D93A2A w:F0F0F0",
-            "................",
-            ".....oooooo.....",
-            "...oodddddmoo...",
-            "..odddmmmmddmo..",
-            "..oddmllddddmo..",
-            ".oddmldddddddmo.",
-            ".oddldrrrrdddmo.",
-            ".odddrrwwrrddmo.",
-            ".odddrrwwrrddmo.",
-            ".odddrrrrrdddmo.",
-            ".oddddddddddddo.",
-            "..oddddddddddo..",
-            "..oodddddddmoo..",
-            "....oooooooo....",
-            "................",
-            "................");
+        // The sprite items' pictures: all nine are the blank placeholder for now.
+        public static Color32[] Diamond() => Blank();
+        public static Color32[] Emerald() => Blank();
+        public static Color32[] GoldIngot() => Blank();
+        public static Color32[] GoldenApple() => Blank();
+        public static Color32[] EnderPearl() => Blank();
+        public static Color32[] EnchantedBook() => Blank();
+        public static Color32[] Totem() => Blank();
+        public static Color32[] DiamondPickaxe() => Blank();
+        public static Color32[] MusicDisc() => Blank();
 
         /// <summary>The pixels of one atlas tile (block items' icons).</summary>
         public static Color32[] FromTile(T t) => Textures.TileTexture(t, 1).GetPixels32();
@@ -240,22 +79,11 @@ namespace MinecraftMoon.World
             return mesh;
         }
 
-        /// <summary>
-        /// Pixels from rows drawn top first, one character a pixel: '.' is clear, any other
-        /// character takes its colour from pal ("o:0E3B39 c:4AEDD9", hex RGB).
-        /// </summary>
-        static Color32[] Draw(string pal, params string[] rows)
+        /// <summary>The placeholder picture: 16x16, fully opaque, of one light grey.</summary>
+        static Color32[] Blank()
         {
-            var colors = new Dictionary<char, Color32>();
-            foreach (string e in pal.Split(' '))
-            {
-                int v = System.Convert.ToInt32(e.Substring(2), 16);
-                colors[e[0]] = new Color32((byte)(v >> 16), (byte)(v >> 8), (byte)v, 255);
-            }
             Color32[] px = new Color32[N * N];
-            for (int y = 0; y < N; y++)
-                for (int x = 0; x < N; x++)
-                    if (rows[y][x] != '.') px[(N - 1 - y) * N + x] = colors[rows[y][x]];
+            for (int i = 0; i < px.Length; i++) px[i] = new Color32(224, 224, 224, 255);
             return px;
         }
     }
