@@ -131,6 +131,38 @@ public static class Host
         return scene;
     }
 
+    /// <summary>
+    /// The host's part around the auto-test: the network manager and the main menu; once the
+    /// lobby is named, the ship boots with the local player loaded and a lever; once the lever is
+    /// pulled, the ship lands and the dungeon counts as generated. Frames run until
+    /// Application.Quit, or for at most the given game time.
+    /// </summary>
+    public static void PlayAutoTest(float seconds = 300f)
+    {
+        new GameObject("GameNetworkManager").AddComponent<GameNetworkManager>();
+        var menu = new GameObject("MenuContainer").AddComponent<MenuManager>();
+        menu.lobbyNameInputField = new MenuInputField();
+        StartOfRound sor = null;
+        StartMatchLever lever = null;
+        for (float t = 0; t < seconds && !Engine.QuitRequested; t += 1f / 60f)
+        {
+            Engine.Step();
+            if (sor == null && menu.lobbyNameInputField.text != null)
+            {
+                Object.Destroy(menu.gameObject);
+                sor = BootShip();
+                sor.fullyLoadedPlayers.Add(0);
+                lever = new GameObject("StartGameLever").AddComponent<StartMatchLever>();
+                lever.transform.SetParent(sor.transform, false);
+            }
+            else if (lever != null && lever.leverHasBeenPulled && !sor.shipHasLanded)
+            {
+                Land(sor);
+                RoundManager.Instance.dungeonCompletedGenerating = true;
+            }
+        }
+    }
+
     /// <summary>A player tagged "Player" with a controller and a camera, made the local one.</summary>
     public static PlayerControllerB MakePlayer(StartOfRound sor)
     {

@@ -1,15 +1,26 @@
 // The start: a console host that plays one round with the plug-in on the stand-in engine, and
-// prints what the host sees at each step. Settings come from BepInEx/config/sytalio.minecraftmoon.cfg
-// under the working folder.
+// prints what the host sees at each step; with Test.AutoTest on, it plays the host's part of the
+// auto-test instead. Settings come from BepInEx/config/sytalio.minecraftmoon.cfg under the working
+// folder.
 using System;
+using System.IO;
 using System.Linq;
 using Example;
+using MinecraftMoon;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
 
 Console.WriteLine("== 1. Loader: Plugin added to a GameObject");
 Host.LoadPlugin();
+if (Plugin.AutoTest.Value)
+{
+    Console.WriteLine("== Auto-test: menu, ship, lever and landing, played until it quits");
+    Host.PlayAutoTest();
+    var dump = Path.Combine(AutoTestDriver.ShotDir, $"scene_{StartOfRound.Instance?.currentLevel.sceneName}.txt");
+    Console.WriteLine($"auto-test folder {AutoTestDriver.ShotDir}, quit asked {Engine.QuitRequested}, scene dump written {File.Exists(dump)}");
+    return;
+}
 
 Console.WriteLine("== 2. Ship: StartOfRound.Awake");
 var sor = Host.BootShip();
