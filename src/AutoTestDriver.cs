@@ -391,7 +391,7 @@ internal class AutoTestDriver : MonoBehaviour
                 yield return Capture("19_creeper_mèche");
 
                 // On s'éloigne, puis on revient près de lui dès qu'il est en mèche pour le voir exploser.
-                player.TeleportPlayer(player.transform.position + (player.transform.position - creeperAI.transform.position).normalized * 10f, false, 0f, false, true);
+                if (creeperAI != null) player.TeleportPlayer(player.transform.position + (player.transform.position - creeperAI.transform.position).normalized * 10f, false, 0f, false, true);
                 yield return new WaitForSeconds(1.5f);
                 if (creeperAI != null) states += " -> " + CreeperAI.StateNames[creeperAI.currentBehaviourStateIndex];
                 t0 = Time.time;

@@ -108,7 +108,7 @@ internal static class Recon
         if (lvl.planetPrefab != null)
             foreach (var t in lvl.planetPrefab.GetComponentsInChildren<Transform>(true))
                 sb.AppendLine("Planet " + t.name + " local=" + t.localPosition + " scale=" + t.localScale + " "
-                    + string.Join(" ", t.GetComponents<Component>().Where(c => !(c is Transform)).Select(Describe))
+                    + string.Join(" ", t.GetComponents<Component>().Where(c => c != null && !(c is Transform)).Select(Describe))
                     + (t.GetComponent<MeshFilter>() ? " mesh=" + t.GetComponent<MeshFilter>().sharedMesh?.name : ""));
 
         var tod = TimeOfDay.Instance;

@@ -764,7 +764,7 @@ namespace MinecraftMoon.World
             }
             w.Set(cx + 2, floor + 1, cz - 2, B.GoldBlock);
             Chest(cx + 2, floor + 1, cz + 2);
-            w.Set(cx - 3, floor, cz + 3, B.EnchantingTable);
+            w.Set(cx - 3, floor + 1, cz + 3, B.EnchantingTable);
             for (int x = cx + 2; x <= cx + 3; x++)                     // lava pit
                 for (int z = cz - 5; z <= cz - 4; z++)
                 {
