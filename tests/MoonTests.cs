@@ -62,6 +62,14 @@ namespace MinecraftMoon.Tests
                 Assert.Contains(chests, c => Near(c + Vector3.up * g.itemProperties.verticalOffset, g.transform.position));
                 Assert.InRange(g.scrapValue, g.itemProperties.minValue, g.itemProperties.maxValue);
             });
+            // Each treasure lies on a chest, with room: the library's shelves (every seed) and the
+            // cave's rubble (seeds 7 and 50) once covered or replaced one.
+            foreach (var w in new[] { MoonBuilder.World, Generator.Generate(7), Generator.Generate(50) })
+                Assert.All(w.Treasures, t =>
+                {
+                    int x = VoxelWorld.BX(t.x), y = VoxelWorld.BY(t.y), z = VoxelWorld.BZ(t.z);
+                    Assert.Equal((B.Chest, B.Air), (w.Get(x, y - 1, z), w.Get(x, y, z)));
+                });
             UnityEngine.Engine.Reset();
 
             Plugin.Treasures.Value = false;

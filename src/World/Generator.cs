@@ -344,9 +344,10 @@ namespace MinecraftMoon.World
             w.AddLight(ccx - 6, floor + 5, ccz - 4, new Color(1f, 0.85f, 0.55f), 14f, 3f);
             w.AddLight(ccx + 6, floor + 5, ccz + 5, new Color(1f, 0.85f, 0.55f), 14f, 3f);
             w.Set(ccx - 6, floor - 4, ccz + 5, B.StoneBricks);
-            Chest(ccx - 5, floor - 4, ccz + 5);
             for (int i = 0; i < 6; i++)
                 w.Set(ccx - 8 + rnd.Next(0, 5), floor - 4 + rnd.Next(0, 3), ccz + 3 + rnd.Next(0, 5), B.Cobble);
+            Chest(ccx - 5, floor - 4, ccz + 5);
+            w.Set(ccx - 5, floor - 3, ccz + 5, B.Air);     // the rubble leaves the chest's top free
 
             // a straight tunnel running south until it reaches the surface
             Tunnel(new Vector3Int(ccx, floor - 5, ccz - 8), new Vector3Int(0, 0, -1), 4, 4, 40, B.Air, false);
@@ -972,10 +973,10 @@ namespace MinecraftMoon.World
         private void Library(int x0, int z0, int F)
         {
             House(x0, z0, 7, 7, 4, Vector3Int.forward, B.OakPlanks, B.Cobble);
-            // bookshelves lining the interior wall
+            // bookshelves lining the interior wall, none on the chest, whose top holds its treasure
             for (int x = x0 + 1; x <= x0 + 5; x++)
                 for (int y = F + 1; y <= F + 3; y++)
-                    if (w.Get(x, y, z0 + 1) == B.Air) w.Set(x, y, z0 + 1, B.Bookshelf);
+                    if (w.Get(x, y, z0 + 1) == B.Air && w.Get(x, y - 1, z0 + 1) != B.Chest) w.Set(x, y, z0 + 1, B.Bookshelf);
             w.Set(x0 + 3, F + 1, z0 + 3, B.CraftingTable);
         }
 
