@@ -77,9 +77,8 @@ namespace MinecraftMoon
 
             // Pieds sur le sol (à 0,2 près) et bloc solide sous les pieds.
             int by = VoxelWorld.BY(pos.y + 0.1f);
-            // Row by is taken to start at height -25.75 + by, and the feet must be at most 0.2
-            // above it.
-            bool grounded = pos.y - (-25.75f + by) <= 0.2f;
+            // Row by starts at height OY + by, and the feet must be at most 0.2 above it.
+            bool grounded = pos.y - (VoxelWorld.OY + by) <= 0.2f;
             bool solidBelow = Blocks.IsSolid(world.Get(VoxelWorld.BX(pos.x), by - 1, VoxelWorld.BZ(pos.z)));
             if (!grounded || !solidBelow) return;
 

@@ -22,8 +22,8 @@ namespace MinecraftMoon.World
             // Torch meshes are built once and shared by every later call. The stick is 0.625 tall
             // and centred at 0.3125, so it spans y 0 to 0.625. The flame spans 0.58 to 0.74,
             // overlapping the stick's top.
-            if (torchStick == null) torchStick = Keep(Box(new Vector3(0.125f, 0.625f, 0.125f), (T)5, new Vector3(0, .3125f, 0)));
-            if (torchFlame == null) torchFlame = Keep(Box(new Vector3(0.16f, 0.16f, 0.16f), (T)88, new Vector3(0, .66f, 0)));
+            if (torchStick == null) torchStick = Keep(Box(new Vector3(0.125f, 0.625f, 0.125f), T.Cobble, new Vector3(0, .3125f, 0)));
+            if (torchFlame == null) torchFlame = Keep(Box(new Vector3(0.16f, 0.16f, 0.16f), T.TorchFlame, new Vector3(0, .66f, 0)));
 
             foreach (var (pos, wall) in w.Torches)
             {

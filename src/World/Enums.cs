@@ -2,7 +2,7 @@ namespace MinecraftMoon.World
 {
     /// <summary>
     /// Atlas tiles, numbered in the order Textures.Build draws them (Dirt 0 ... IronDoor 84, then
-    /// Spawner 85 ... CakeBottom 94). Decorations reads (T)5 and (T)88, so the order must hold.
+    /// Spawner 85 ... CakeBottom 94).
     /// </summary>
     internal enum T
     {

@@ -21,7 +21,7 @@ namespace MinecraftMoon.World
         /// <summary>
         /// OY is -25.75, so grid row y = 21 sits at world height -4.75.
         /// </summary>
-        public const float OY = 21 - 46.75f; // H0 - 46.75
+        public const float OY = H0 - 46.75f;
         public const int H0 = 21, Sea = 19;
 
         private readonly byte[] data = new byte[SX * SY * SZ];
