@@ -395,12 +395,12 @@ internal class AutoTestDriver : MonoBehaviour
                 yield return new WaitForSeconds(1.5f);
                 if (creeperAI != null) states += " -> " + CreeperAI.StateNames[creeperAI.currentBehaviourStateIndex];
                 t0 = Time.time;
-                bool loaded = false;
+                bool returned = false;
                 while (Time.time - t0 < 25f && creeperAI != null && !creeperAI.isEnemyDead)
                 {
-                    if (!loaded && creeperAI.currentBehaviourStateIndex == (int)CreeperAI.Fuse)
+                    if (!returned && creeperAI.currentBehaviourStateIndex == (int)CreeperAI.Fuse)
                     {
-                        loaded = true;
+                        returned = true;
                         // The move happens once, on the first Fusing state seen, to 4.5 units from
                         // the creeper on the player's side.
                         player.TeleportPlayer(creeperAI.transform.position + (player.transform.position - creeperAI.transform.position).normalized * 4.5f, false, 0f, false, true);

@@ -103,10 +103,10 @@ namespace MinecraftMoon
                 string extra = "";
                 if (targetPlayer != null)
                 {
-                    UnityEngine.AI.NavMeshPath pp = new UnityEngine.AI.NavMeshPath();
-                    bool hit = UnityEngine.AI.NavMesh.SamplePosition(targetPlayer.transform.position, out UnityEngine.AI.NavMeshHit nhh, 3f, -1);
-                    UnityEngine.AI.NavMesh.CalculatePath(transform.position, hit ? nhh.position : targetPlayer.transform.position, -1, pp);
-                    extra = $" joueurSurNavmesh={hit}({(hit ? Vector3.Distance(nhh.position, targetPlayer.transform.position) : -1f):0.0}) calcul={pp.status}/{pp.corners.Length}";
+                    UnityEngine.AI.NavMeshPath path = new UnityEngine.AI.NavMeshPath();
+                    bool hit = UnityEngine.AI.NavMesh.SamplePosition(targetPlayer.transform.position, out UnityEngine.AI.NavMeshHit navHit, 3f, -1);
+                    UnityEngine.AI.NavMesh.CalculatePath(transform.position, hit ? navHit.position : targetPlayer.transform.position, -1, path);
+                    extra = $" joueurSurNavmesh={hit}({(hit ? Vector3.Distance(navHit.position, targetPlayer.transform.position) : -1f):0.0}) calcul={path.status}/{path.corners.Length}";
                 }
                 Plugin.Log.LogInfo($"Creeper{extra} {currentBehaviourStateIndex} pos={transform.position} navmesh={agent.isOnNavMesh} chemin={agent.pathStatus} dest={agent.destination} cible={(targetPlayer != null ? targetPlayer.playerUsername : "-")} vitesse={agent.velocity.magnitude:0.0}");
             }

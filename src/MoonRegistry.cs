@@ -85,20 +85,20 @@ namespace MinecraftMoon
                 Level.maxDaytimeEnemyPowerCount = 18;
 
                 // Faune : intérieur de March, extérieur et jour de Vow (tables clonées).
-                var titan = sor.levels.FirstOrDefault(l => l.sceneName == "Level3Vow") ?? template;
-                var m4 = sor.levels.FirstOrDefault(l => l.sceneName == "Level4March") ?? template;
+                var vow = sor.levels.FirstOrDefault(l => l.sceneName == "Level3Vow") ?? template;
+                var march = sor.levels.FirstOrDefault(l => l.sceneName == "Level4March") ?? template;
                 // Copies get new entries, so later edits to these lists do not alter Vow's or
                 // March's.
-                Level.Enemies = Clone(m4.Enemies);
-                Level.OutsideEnemies = Clone(titan.OutsideEnemies);
-                Level.DaytimeEnemies = Clone(titan.DaytimeEnemies);
-                Level.enemySpawnChanceThroughoutDay = titan.enemySpawnChanceThroughoutDay;
-                Level.outsideEnemySpawnChanceThroughDay = titan.outsideEnemySpawnChanceThroughDay;
-                Level.daytimeEnemySpawnChanceThroughDay = titan.daytimeEnemySpawnChanceThroughDay;
+                Level.Enemies = Clone(march.Enemies);
+                Level.OutsideEnemies = Clone(vow.OutsideEnemies);
+                Level.DaytimeEnemies = Clone(vow.DaytimeEnemies);
+                Level.enemySpawnChanceThroughoutDay = vow.enemySpawnChanceThroughoutDay;
+                Level.outsideEnemySpawnChanceThroughDay = vow.outsideEnemySpawnChanceThroughDay;
+                Level.daytimeEnemySpawnChanceThroughDay = vow.daytimeEnemySpawnChanceThroughDay;
 
                 // Loot vanilla des deux lunes (Vow + March), dédupliqué par objet (rareté la plus haute).
                 var loot = new Dictionary<Item, int>();
-                foreach (var src in titan.spawnableScrap.Concat(m4.spawnableScrap))
+                foreach (var src in vow.spawnableScrap.Concat(march.spawnableScrap))
                 {
                     if (src.spawnableItem == null) continue;
                     // The highest rarity per item is kept: an item at 20 on Vow and 45 on March
@@ -108,8 +108,8 @@ namespace MinecraftMoon
                 }
                 Level.spawnableScrap = loot.Select(kv => new SpawnableItemWithRarity(kv.Key, kv.Value)).ToList();
                 // These are shared with March, not copied.
-                Level.spawnableMapObjects = m4.spawnableMapObjects;
-                Level.indoorMapHazards = m4.indoorMapHazards;
+                Level.spawnableMapObjects = march.spawnableMapObjects;
+                Level.indoorMapHazards = march.indoorMapHazards;
 
                 // Intérieur : mine dominante, intérieur vanilla rare.
                 Level.dungeonFlowTypes = DungeonFlows(template);

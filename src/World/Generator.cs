@@ -42,7 +42,7 @@ namespace MinecraftMoon.World
 
         private readonly VoxelWorld w;
         private readonly System.Random rnd;
-        private readonly float px, pz;
+        private readonly float noiseX, noiseZ;
         private Vector3 tunnelMouth;
 
         public static VoxelWorld Generate(int seed)
@@ -69,17 +69,17 @@ namespace MinecraftMoon.World
         {
             w = new VoxelWorld();
             rnd = new System.Random(seed);
-            // Seed 12345 gives px = 345 * 1.37 + 100 = 572.65 and pz = 12 * 0.91 + 200 = 210.92.
-            // Negative seeds give negative remainders, so px can fall below 100. Seeds that differ
-            // by a multiple of 1,000,000 get the same offsets, hence the same relief, and differ
-            // only in the random draws.
-            px = (seed % 1000) * 1.37f + 100f;
-            pz = ((seed / 1000) % 1000) * 0.91f + 200f;
+            // Seed 12345 gives noiseX = 345 * 1.37 + 100 = 572.65 and noiseZ = 12 * 0.91 + 200 =
+            // 210.92. Negative seeds give negative remainders, so noiseX can fall below 100. Seeds
+            // that differ by a multiple of 1,000,000 get the same offsets, hence the same relief,
+            // and differ only in the random draws.
+            noiseX = (seed % 1000) * 1.37f + 100f;
+            noiseZ = ((seed / 1000) % 1000) * 0.91f + 200f;
         }
 
         // ------------------------------------------------------------------ noise
 
-        private float P(float x, float z) => Mathf.PerlinNoise(x + px, z + pz);
+        private float P(float x, float z) => Mathf.PerlinNoise(x + noiseX, z + noiseZ);
 
         private float Fbm(float x, float z, int oct)
         {
@@ -431,8 +431,8 @@ namespace MinecraftMoon.World
                     int cluster = ore == B.CoalOre ? rnd.Next(1, 5) : rnd.Next(0, 3);
                     for (int i = 0; i < cluster; i++)
                     {
-                        int a = x + rnd.Next(-1, 2), bb = y + rnd.Next(-1, 2), cc = z + rnd.Next(-1, 2);
-                        if (w.Get(a, bb, cc) == B.Stone) w.Set(a, bb, cc, ore);
+                        int nx = x + rnd.Next(-1, 2), ny = y + rnd.Next(-1, 2), nz = z + rnd.Next(-1, 2);
+                        if (w.Get(nx, ny, nz) == B.Stone) w.Set(nx, ny, nz, ore);
                     }
                 }
             }
@@ -753,10 +753,10 @@ namespace MinecraftMoon.World
             Foundation(cx, cz - 2, cx, cz + 1, floor - 1, B.Netherrack);
 
             // burning netherrack around, a gold block, a chest and an enchanting table
-            int[,] stuff = { { -2, -3 }, { 1, -4 }, { 2, 3 }, { -1, 3 }, { 3, -1 } };
-            for (int i = 0; i < stuff.GetLength(0); i++)
+            int[,] burning = { { -2, -3 }, { 1, -4 }, { 2, 3 }, { -1, 3 }, { 3, -1 } };
+            for (int i = 0; i < burning.GetLength(0); i++)
             {
-                int x = cx + stuff[i, 0], z = cz + stuff[i, 1];
+                int x = cx + burning[i, 0], z = cz + burning[i, 1];
                 // Each piece sits on the real surface, not the portal floor.
                 int y = w.TopSolid(x, z, true) + 1;
                 w.Set(x, y, z, B.Netherrack);

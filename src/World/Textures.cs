@@ -266,9 +266,9 @@ namespace MinecraftMoon.World
             for (int p = 0; p < 4; p++)
             {
                 // Seam rows are 3, 7, 11 and 15. Plank p fills rows p*4..p*4+2.
-                int cityCount = p * 4 + 3; // seam line at the bottom of each plank
-                if (cityCount < Tile)
-                    for (int x = 0; x < Tile; x++) Set(x, cityCount, seam);
+                int seamY = p * 4 + 3; // seam line at the bottom of each plank
+                if (seamY < Tile)
+                    for (int x = 0; x < Tile; x++) Set(x, seamY, seam);
                 // an end seam
                 int ex = (p % 2 == 0) ? rng.Next(2, 7) : rng.Next(9, 14);
                 for (int y = p * 4; y < p * 4 + 3; y++)
