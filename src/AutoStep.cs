@@ -55,7 +55,7 @@ namespace MinecraftMoon
             {
                 // This is the upward speed for a rise of StepHeight + 0.3 with g = 38, capped at
                 // jumpForce. A StepHeight of 1 gives about 9.9.
-                player.fallValue = Mathf.Min(player.jumpForce, Mathf.Sqrt(-2f * -38f * (Plugin.StepHeight.Value + 0.3f)));
+                player.fallValue = Mathf.Min(player.jumpForce, Mathf.Sqrt(2f * 38f * (Plugin.StepHeight.Value + 0.3f)));
                 player.fallValueUncapped = player.fallValue;
                 player.isFallingFromJump = true;
                 jumping = true;
@@ -90,7 +90,6 @@ namespace MinecraftMoon
             if (wish.sqrMagnitude < 0.01f) return;
 
             Vector3 dir = wish.normalized;
-            by = VoxelWorld.BY(pos.y + 0.1f);
             Vector3 front = pos + dir * 0.75f;
             int fx = VoxelWorld.BX(front.x), fz = VoxelWorld.BZ(front.z);
             int hx = VoxelWorld.BX(pos.x), hz = VoxelWorld.BZ(pos.z);

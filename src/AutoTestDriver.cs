@@ -321,7 +321,7 @@ internal class AutoTestDriver : MonoBehaviour
                 foreach (var (a, b, nom) in new (Vector3 a, Vector3 b, string nom)[]
                 {
                     (VoxelWorld.StandOn(x - 1, top, z), VoxelWorld.StandOn(x + 2, hi, z), "marche"),
-                    (VoxelWorld.StandOn(x - 1, top, z), VoxelWorld.StandOn(x - 1, top, z) + Vector3.forward * 0 + Vector3.left * 4, "plat"),
+                    (VoxelWorld.StandOn(x - 1, top, z), VoxelWorld.StandOn(x - 1, top, z) + Vector3.left * 4, "plat"),
                 })
                 {
                     var path = new NavMeshPath();
@@ -373,7 +373,7 @@ internal class AutoTestDriver : MonoBehaviour
                 // Il repère le joueur tout seul et monte sur la falaise par lui-même.
                 for (int i = 0; i < 4; i++)
                 {
-                    Look(player, creeperAI.transform.position + Vector3.up * 1);
+                    Look(player, creeperAI.transform.position + Vector3.up);
                     yield return new WaitForSeconds(.25f);
                 }
                 yield return Capture("18_creeper");
@@ -381,10 +381,10 @@ internal class AutoTestDriver : MonoBehaviour
                 float t0 = Time.time;
                 // Waits at most 20 s for Fusing. The loop ends early if the creeper object is
                 // gone.
-                while (Time.time - t0 < 20f && creeperAI != null && creeperAI.currentBehaviourStateIndex != (int)CreeperAI.Fuse)
+                while (Time.time - t0 < 20f && creeperAI != null && creeperAI.currentBehaviourStateIndex != CreeperAI.Fuse)
                 {
                     yield return new WaitForSeconds(.2f);
-                    if (creeperAI != null) Look(player, creeperAI.transform.position + Vector3.up * 1);
+                    if (creeperAI != null) Look(player, creeperAI.transform.position + Vector3.up);
                 }
                 if (creeperAI != null) states += CreeperAI.StateNames[creeperAI.currentBehaviourStateIndex];
                 yield return new WaitForSeconds(.6f);
@@ -398,7 +398,7 @@ internal class AutoTestDriver : MonoBehaviour
                 bool returned = false;
                 while (Time.time - t0 < 25f && creeperAI != null && !creeperAI.isEnemyDead)
                 {
-                    if (!returned && creeperAI.currentBehaviourStateIndex == (int)CreeperAI.Fuse)
+                    if (!returned && creeperAI.currentBehaviourStateIndex == CreeperAI.Fuse)
                     {
                         returned = true;
                         // The move happens once, on the first Fusing state seen, to 4.5 units from

@@ -103,9 +103,9 @@ namespace MinecraftMoon
                 string extra = "";
                 if (targetPlayer != null)
                 {
-                    UnityEngine.AI.NavMeshPath path = new UnityEngine.AI.NavMeshPath();
-                    bool hit = UnityEngine.AI.NavMesh.SamplePosition(targetPlayer.transform.position, out UnityEngine.AI.NavMeshHit navHit, 3f, -1);
-                    UnityEngine.AI.NavMesh.CalculatePath(transform.position, hit ? navHit.position : targetPlayer.transform.position, -1, path);
+                    NavMeshPath path = new NavMeshPath();
+                    bool hit = NavMesh.SamplePosition(targetPlayer.transform.position, out NavMeshHit navHit, 3f, -1);
+                    NavMesh.CalculatePath(transform.position, hit ? navHit.position : targetPlayer.transform.position, -1, path);
                     extra = $" joueurSurNavmesh={hit}({(hit ? Vector3.Distance(navHit.position, targetPlayer.transform.position) : -1f):0.0}) calcul={path.status}/{path.corners.Length}";
                 }
                 Plugin.Log.LogInfo($"Creeper{extra} {currentBehaviourStateIndex} pos={transform.position} navmesh={agent.isOnNavMesh} chemin={agent.pathStatus} dest={agent.destination} cible={(targetPlayer != null ? targetPlayer.playerUsername : "-")} vitesse={agent.velocity.magnitude:0.0}");
@@ -321,7 +321,7 @@ namespace MinecraftMoon
             type.canSeeThroughFog = false;
             type.loudnessMultiplier = 1f;
             // This keeps the runtime-made type from being dropped by an unused-asset unload.
-            type.hideFlags |= UnityEngine.HideFlags.DontUnloadUnusedAsset;
+            type.hideFlags |= HideFlags.DontUnloadUnusedAsset;
 
             int layer = LayerMask.NameToLayer("Enemies");
             var prefab = NetworkPrefabs.CreateNetworkPrefab("MinecraftCreeper");

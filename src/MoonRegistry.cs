@@ -261,7 +261,7 @@ namespace MinecraftMoon
                 routeNode.hideFlags |= HideFlags.HideAndDontSave;
                 if (routeNode.terminalOptions != null && routeNode.terminalOptions.Length > 0)
                 {
-                    var opts = new System.Collections.Generic.List<CompatibleNoun>();
+                    var opts = new List<CompatibleNoun>();
                     foreach (var o in routeNode.terminalOptions)
                     {
                         // Options that reroute to a moon form the confirm branch. They are cloned

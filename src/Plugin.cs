@@ -121,7 +121,7 @@ internal static class Patches
             // A weight of 0 keeps the items on this moon only. Levels without scrap, levelID 3 and
             // this moon itself are left out. The Exists check keeps a level from getting the same
             // item twice if this postfix runs again.
-            if ((Plugin.ItemsOnOtherMoons.Value > 0))
+            if (Plugin.ItemsOnOtherMoons.Value > 0)
                 foreach (var lv in __instance.levels)
                     if (lv != MoonRegistry.Level && lv.spawnEnemiesAndScrap && lv.levelID != 3)
                         foreach (var def in Items.McItems.All)
