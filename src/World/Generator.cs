@@ -34,8 +34,8 @@ namespace MinecraftMoon.World
         private readonly bool[,] reserved = new bool[VoxelWorld.Size, VoxelWorld.Size];
         private readonly byte[,] biome = new byte[VoxelWorld.Size, VoxelWorld.Size];
 
-        private const int H0 = 21;    // base ground level
-        private const int Sea = 19;   // water level
+        private const int H0 = VoxelWorld.H0;    // base ground level
+        private const int Sea = VoxelWorld.Sea;  // water level
 
         // biomes
         private const byte Plains = 0, Forest = 1, DesertB = 2, Mount = 3, Nether = 4, Beach = 5;
